@@ -17,6 +17,7 @@ namespace KGnRpsutBD.ServiceReference
         [ServiceKnownType(typeof(object[]))]
         object AS_DataRequest(string ProviderName, object[] Data);
         [OperationContract(Action="http://kactus/IKGnRpsutWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKGnRpsutWCF/AS_GetProviderNamesResponse")]
+        [ServiceKnownType(typeof(object[]))]
         object AS_GetProviderNames();
         [OperationContract(Action="http://kactus/IKGnRpsutWCF/AS_GetParams", ReplyAction="http://kactus/IKGnRpsutWCF/AS_GetParamsResponse")]
         [ServiceKnownType(typeof(object[]))]

@@ -1,0 +1,18 @@
+// Stand-in de la biblioteca de tipos Midas de Borland (Midas.IAppServer), que ningún registro sirve:
+// solo los siete miembros AS_ que KGnRpsut implementa, con sus mismas firmas.
+using System.Runtime.InteropServices;
+
+namespace Midas
+{
+    [ComVisible(true)]
+    public interface IAppServer
+    {
+        object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
+        object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData);
+        object AS_DataRequest(string ProviderName, object Data);
+        object AS_GetProviderNames();
+        object AS_GetParams(string ProviderName, ref object OwnerData);
+        object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData);
+        void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData);
+    }
+}
