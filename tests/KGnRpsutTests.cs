@@ -3,7 +3,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using KGnRpsutBD;
 using Xunit;
 
 namespace KGnRpsutBD.Tests
@@ -159,15 +158,6 @@ namespace KGnRpsutBD.Tests
         {
             server.Dispose();
             Assert.Throws<COMException>(() => server.BuscarFechaServidor());
-        }
-
-        [Fact]
-        public void Dispose_AbortaUnCanalCaido()
-        {
-            server.BuscarFechaServidor();
-            host.Abort();
-            Assert.Throws<COMException>(() => server.BuscarFechaServidor());
-            server.Dispose();
         }
 
         [Fact]

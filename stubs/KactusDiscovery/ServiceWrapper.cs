@@ -6,8 +6,6 @@ namespace KactusDiscovery
 {
     public class ServiceWrapper<T>
     {
-        private readonly ChannelFactory<T> factory;
-
         /// <summary>
         /// Crea el canal hacia el servidor de aplicaciones
         /// </summary>
@@ -15,7 +13,7 @@ namespace KactusDiscovery
         /// <param name="pPuerto">Puerto del servidor</param>
         public ServiceWrapper(string pHost, string pPuerto)
         {
-            factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
                 new EndpointAddress("net.tcp://" + pHost + ":" + pPuerto + "/" + typeof(T).Name));
             KnownTypesBehavior.Apply(factory.Endpoint);
             Channel = factory.CreateChannel();
