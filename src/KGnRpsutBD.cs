@@ -60,14 +60,11 @@ namespace KGnRpsutBD
                 else
                     return a;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
+                // El servidor pudo aplicar el delta: reconecta pero no lo envía otra vez
                 InicializaServer();
-                object a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (a == null)
-                    return DBNull.Value;
-                else
-                    return a;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {

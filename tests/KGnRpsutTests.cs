@@ -1,8 +1,10 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using Xunit;
 
 namespace KGnRpsutBD.Tests
@@ -117,6 +119,23 @@ namespace KGnRpsutBD.Tests
             Assert.Equal(new object[] { filas[0] }, server.AS_GetRecords("dspApply", 1, out recs, 0, null, ref param, ref ownerData));
             Assert.Equal(1, recs);
             Assert.Equal("", param);
+        }
+
+        [Fact]
+        public void AS_ApplyUpdates_VencidoYaProcesado_NoReenviaElDelta()
+        {
+            int errores, recs;
+            object param = DBNull.Value;
+            Login();
+            IContextChannel canal = (IContextChannel)typeof(KGnRpsut).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            canal.OperationTimeout = TimeSpan.FromMilliseconds(200);
+            // El servidor registra cada llamada en Console.Out: retenerlo lo demora más que el tiempo de espera
+            ManualResetEvent retenido = new ManualResetEvent(false);
+            new Thread(() => { lock (Console.Out) { retenido.Set(); Thread.Sleep(600); } }).Start();
+            retenido.WaitOne();
+            Assert.Throws<COMException>(() => server.AS_ApplyUpdates("dspVencido", new object[] { 1 }, 0, out errores, ref ownerData));
+            Thread.Sleep(300); // deja terminar la llamada vencida en el servidor
+            Assert.Equal(new object[] { 1 }, server.AS_GetRecords("dspVencido", -1, out recs, 0, null, ref param, ref ownerData));
         }
 
         [Fact]
