@@ -9,7 +9,7 @@ namespace KGnRpsutBD
     [ComVisible(true), Guid("82F22F2B-DC57-4B4E-9419-92E5DD720A23")]
     public interface IKGnRpsut
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         /// <summary>
         /// Envía el código del programa, obtiene la versión y de paso conecta a la BD

@@ -16,8 +16,8 @@ namespace KGnRpsutBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Servidor;
+        private string g_Puerto;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente"; // Para capturar una CommunicationException
 
         public KGnRpsut()
@@ -28,7 +28,7 @@ namespace KGnRpsutBD
         private void InicializaServer()
         {
             //Reconecta con el server
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
 
             //Si tiene conexion anterior, Login otra vez ya que se cerro el canal
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) //Inicializa Server_Remoto
@@ -527,11 +527,11 @@ namespace KGnRpsutBD
 
         #region Miembros Auxiliares
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<KGnRpsutBD.ServiceReference.IKGnRpsutWCF>(valueA,valueB).Channel;
+            g_Servidor = pStServidor;
+            g_Puerto = pStPuerto;
+            com = new KactusDiscovery.ServiceWrapper<KGnRpsutBD.ServiceReference.IKGnRpsutWCF>(pStServidor,pStPuerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

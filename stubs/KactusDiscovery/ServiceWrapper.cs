@@ -9,12 +9,12 @@ namespace KactusDiscovery
         /// <summary>
         /// Crea el canal hacia el servidor de aplicaciones
         /// </summary>
-        /// <param name="pHost">Nombre del servidor</param>
-        /// <param name="pPuerto">Puerto del servidor</param>
-        public ServiceWrapper(string pHost, string pPuerto)
+        /// <param name="pStServidor">Nombre del servidor</param>
+        /// <param name="pStPuerto">Puerto del servidor</param>
+        public ServiceWrapper(string pStServidor, string pStPuerto)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + pHost + ":" + pPuerto + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + pStServidor + ":" + pStPuerto + "/" + typeof(T).Name));
             KnownTypesBehavior.Apply(factory.Endpoint);
             Channel = factory.CreateChannel();
         }
