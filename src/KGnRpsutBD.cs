@@ -426,8 +426,7 @@ namespace KGnRpsutBD
             try
             {
                 object[] pArray = (object[])pDataIN;
-                int pResult = com.GenerarRMT(pArray);
-                return pResult;
+                return com.GenerarRMT(pArray);
             }
             catch (FaultException e)
             {
